@@ -32,6 +32,7 @@ public class NotesScript : MonoBehaviour {
 		// by frame.
 		transform.position = new Vector3(position.x, startY - seconds * 5, position.z);
 		if (transform.position.y < -viewportTop * 2) {
+			Destroy(gameObject);
 		}
 	}
 }

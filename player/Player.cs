@@ -168,15 +168,14 @@ public static class Player
         {
             return;
         }
-        Toggle toggle = selectable as Toggle;
-        if (toggle != null)
+        if (selectable is Toggle toggle)
         {
             // A toggle that is on in its group stays on.
             toggle.isOn = toggle.group != null || !toggle.isOn;
         }
-        else
+        else if (selectable is Button button)
         {
-            ((Button)selectable).onClick.Invoke();
+            button.onClick.Invoke();
         }
     }
 
@@ -198,21 +197,21 @@ public static class Player
             return;
         }
         text.Append(indent).Append(shown.name).Append(' ').Append(transform.position);
-        if (shown.GetComponent<SpriteRenderer>() != null)
+        if (shown.GetComponent<SpriteRenderer>() is SpriteRenderer sprite)
         {
-            text.Append(" sprite ").Append(shown.GetComponent<SpriteRenderer>().color);
+            text.Append(" sprite ").Append(sprite.color);
         }
-        if (shown.GetComponent<Text>() != null)
+        if (shown.GetComponent<Text>() is Text label)
         {
-            text.Append(" text \"").Append(shown.GetComponent<Text>().text).Append('"');
+            text.Append(" text \"").Append(label.text).Append('"');
         }
-        if (shown.GetComponent<Image>() != null)
+        if (shown.GetComponent<Image>() is Image image)
         {
-            text.Append(" image ").Append(shown.GetComponent<Image>().color);
+            text.Append(" image ").Append(image.color);
         }
-        if (shown.GetComponent<CanvasGroup>() != null)
+        if (shown.GetComponent<CanvasGroup>() is CanvasGroup group)
         {
-            text.Append(" alpha ").Append(shown.GetComponent<CanvasGroup>().alpha.ToString(CultureInfo.InvariantCulture));
+            text.Append(" alpha ").Append(group.alpha.ToString(CultureInfo.InvariantCulture));
         }
         text.AppendLine();
         foreach (Transform child in transform)

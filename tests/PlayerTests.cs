@@ -174,8 +174,9 @@ public class PlayerTests
     {
         // Lane and height of each note the shipped chart's data lines place.
         string[] chart = { "1@0", "2@2", "3@4", "4@6", "5@8", "6@4", "7@0" };
+        Func<IEnumerable<string>> layout = () => SongNotes().Select(n => Key(n) + "@" + n.transform.localPosition.y);
         Player.Frame("click Task");
-        Assert.Equal(chart, SongNotes().Select(n => Key(n) + "@" + n.transform.localPosition.y));
+        Assert.Equal(chart, layout());
         Assert.Equal("Task", Text("TaskTitle"));
         Assert.Equal("1", Text("TaskCount"));
         foreach (int[] row in Rows())
@@ -183,7 +184,7 @@ public class PlayerTests
             Player.Frame(string.Join(" ", row.Select(k => Keys[k])));
         }
         Assert.Equal("2", Text("TaskCount"));
-        Assert.Equal(chart, SongNotes().Select(n => Key(n) + "@" + n.transform.localPosition.y));
+        Assert.Equal(chart, layout());
     }
 
     [Fact]

@@ -134,7 +134,7 @@ namespace UnityEngine
                 Vector3 world = position;
                 Detach();
                 parentTransform = value;
-                (value == null ? PlayerLoop.roots : value.children).Add(this);
+                Siblings().Add(this);
                 position = world;
             }
         }
@@ -155,12 +155,17 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator()
         {
-            return children.ToList().GetEnumerator();
+            return children.GetEnumerator();
         }
 
         internal void Detach()
         {
-            (parentTransform == null ? PlayerLoop.roots : parentTransform.children).Remove(this);
+            Siblings().Remove(this);
+        }
+
+        List<Transform> Siblings()
+        {
+            return parentTransform == null ? PlayerLoop.roots : parentTransform.children;
         }
     }
 

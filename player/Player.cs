@@ -34,6 +34,8 @@ public static class Player
         GameObject prefabs = Make("Prefabs", null);
         prefabs.SetActive(false);
 
+        // The settings sit on the panel that Config shows and hides.
+        GameObject panel = Make("ConfigPanel", null);
         SongScript song = Make("SongObject", null).AddComponent<SongScript>();
         song.whiteKey = Note(prefabs, "WhiteKey", true);
         song.blackKey = Note(prefabs, "BlackKey", true);
@@ -47,20 +49,20 @@ public static class Player
         input.scratch = Note(prefabs, "Scratch", false);
         input.laneContainer = Lanes("InputLanes", 0, true);
 
-        song.modeToggles = Make("ModeToggles", null);
+        song.modeToggles = Make("ModeToggles", panel);
         ToggleGroup modes = song.modeToggles.AddComponent<ToggleGroup>();
         foreach (string mode in new[] { "Simple", "EndlessStaircase", "Task" })
         {
             MakeToggle(mode, song.modeToggles, modes, mode == "Simple").onValueChanged.AddListener(song.StartTask);
         }
-        input.controllerToggles = Make("ControllerToggles", null);
+        input.controllerToggles = Make("ControllerToggles", panel);
         ToggleGroup controllers = input.controllerToggles.AddComponent<ToggleGroup>();
         foreach (string controller in new[] { "Premium", "Normal" })
         {
             MakeToggle(controller, input.controllerToggles, controllers, controller == "Premium").onValueChanged.AddListener(input.SetInputType);
         }
 
-        song.endlessSetting = Make("EndlessSetting", null);
+        song.endlessSetting = Make("EndlessSetting", panel);
         MakeToggle("MultipleStaircase", song.endlessSetting, null, false);
         Slider distance = Make("MultipleDistance", song.endlessSetting).AddComponent<Slider>();
         distance.minValue = 1;
@@ -75,7 +77,7 @@ public static class Player
         GameObject config = Make("Config", null);
         config.AddComponent<Image>();
         config.AddComponent<Button>();
-        config.AddComponent<ConfigScript>().configPanel = Make("ConfigPanel", null).AddComponent<CanvasGroup>();
+        config.AddComponent<ConfigScript>().configPanel = panel.AddComponent<CanvasGroup>();
     }
 
     static GameObject Make(string name, GameObject parent, float x = 0, float y = 0)
@@ -142,7 +144,7 @@ public static class Player
             {
                 Slider slider = GameObject.Find(words[++i])?.GetComponent<Slider>();
                 float value = float.Parse(words[++i], CultureInfo.InvariantCulture);
-                if (slider != null && slider.interactable)
+                if (slider != null && slider.interactable && Reached(slider.gameObject))
                 {
                     slider.value = value;
                 }
@@ -164,7 +166,7 @@ public static class Player
     static void Click(GameObject target)
     {
         Selectable selectable = target?.GetComponent<Selectable>();
-        if (selectable == null || !selectable.interactable)
+        if (selectable == null || !selectable.interactable || !Reached(target))
         {
             return;
         }
@@ -177,6 +179,22 @@ public static class Player
         {
             button.onClick.Invoke();
         }
+    }
+
+    /// <summary>
+    /// As Unity's pointer raycast: it passes through a group that doesn't block it, and so misses
+    /// all below that group.
+    /// </summary>
+    static bool Reached(GameObject target)
+    {
+        for (Transform at = target.transform; at != null; at = at.parent)
+        {
+            if (at.GetComponent<CanvasGroup>() is CanvasGroup group && !group.blocksRaycasts)
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     static string Print()

@@ -48,5 +48,7 @@ public class ConfigScript : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         // Alpha flips between 0 and 1: (0+1)%2 is 1, (1+1)%2 is 0. Values between 0 and 1 just
         // have one added, so the panel must start at exactly 0 or 1.
         configPanel.alpha =(configPanel.alpha + 1) %2;
+        // A hidden panel lets clicks pass, so its controls can't be used unseen.
+        configPanel.blocksRaycasts = configPanel.alpha > 0;
     }
 }

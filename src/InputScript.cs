@@ -100,8 +100,9 @@ public class InputScript : LaneScript
             if (lastXAxis != Input.GetAxis("CustomHol") && Input.GetAxis("CustomHol") == -1)
             {
                 int keynum = 7;
-                AddKey(keynum);
+                GameObject note = AddKey(keynum);
                 removeList.Add(keynum.ToString());
+                GameObject.Find("SongObject").GetComponent<SongScript>().CheckAnswer(keynum, note);
             }
             lastXAxis = Input.GetAxis("CustomHol");
 

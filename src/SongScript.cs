@@ -407,9 +407,9 @@ public class SongScript : LaneScript
             }
         }
         
-        // Data line: three measure digits, two channel digits, then hex pairs spread evenly over
-        // the measure.
-        var regex = new System.Text.RegularExpressions.Regex(@"#(\d{3})(\d{2}):(.*)");
+        // Key line: three measure digits, a key channel (11 to 15, 18, 19), then base-36 pairs spread
+        // evenly over the measure.
+        var regex = new System.Text.RegularExpressions.Regex(@"#(\d{3})(1[1-589]):(.*)");
         var m = regex.Match(s);
 
         if (m.Success)
@@ -428,7 +428,7 @@ public class SongScript : LaneScript
                 sb.Append(bpms[i * 2]);
                 sb.Append(bpms[i * 2 + 1]);
 
-                int bpm = System.Convert.ToInt32(sb.ToString(), 16);
+                int bpm = sb.ToString().ToUpper().Aggregate(0, (n, c) => n * 36 + "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(c));
                 if (bpm > 0)
                 {
                     // The last digit of the channel is the lane; digits 8 and 9 become 6 and 7.

@@ -74,8 +74,11 @@ public class PlayerTests
     {
         CanvasGroup panel = GameObject.Find("ConfigPanel").GetComponent<CanvasGroup>();
         Assert.Equal(0, panel.alpha);
-        Player.Frame("click Config");
+        Player.Frame("click Task");
+        Assert.Null(GameObject.Find("TaskMessage"));
+        Player.Frame("click Config click Task");
         Assert.Equal(1, panel.alpha);
+        Assert.Equal("Task", Text("TaskTitle"));
         Player.Frame("click Config");
         Assert.Equal(0, panel.alpha);
     }
@@ -96,11 +99,13 @@ public class PlayerTests
     {
         Player.Frame("Joystick1Button9 Joystick1Button13");
         Assert.Single(Notes("InputLanes", "Lane7"));
-        Player.Frame("click Normal");
+        Player.Frame("click Config click Normal");
         Player.Frame("Joystick1Button9");
         Assert.Single(Notes("InputLanes", "Lane7"));
         Player.Frame("Joystick1Button13");
         Assert.Equal(2, Notes("InputLanes", "Lane7").Count);
+        Player.Frame("click Task CustomHol=-1");
+        Assert.Empty(Notes("SongLanes", "Lane7"));
     }
 
     [Fact]
@@ -128,7 +133,7 @@ public class PlayerTests
     {
         Player.Frame("Q");
         Assert.Single(Notes("InputLanes", "LaneS"));
-        Player.Frame("click Normal");
+        Player.Frame("click Config click Normal");
         Player.Frame("CustomVer=1");
         Assert.Equal(2, Notes("InputLanes", "LaneS").Count);
         Player.Frame("CustomHol=-1");
@@ -147,7 +152,7 @@ public class PlayerTests
     [Fact]
     public void StaircaseCountsEachClearedRow()
     {
-        Player.Frame("click EndlessStaircase");
+        Player.Frame("click Config click EndlessStaircase");
         AssertStaircase(0);
         Assert.Equal("Staircase", Text("TaskTitle"));
         Assert.Equal("0", Text("TaskCount"));
@@ -159,7 +164,7 @@ public class PlayerTests
     [Fact]
     public void MultipleStaircaseLaysPairsThatFollowTheSlider()
     {
-        Player.Frame("click EndlessStaircase");
+        Player.Frame("click Config click EndlessStaircase");
         Player.Frame("click MultipleStaircase");
         AssertStaircase(1);
         for (int distance = 2; distance <= 5; distance++)
@@ -172,10 +177,11 @@ public class PlayerTests
     [Fact]
     public void TaskLaysTheChartAndBuildsTheNextWhenCleared()
     {
-        // Lane and height of each note the shipped chart's data lines place.
+        // Lane and height of each note the shipped chart's key lines place; its other channels
+        // place none.
         string[] chart = { "1@0", "2@2", "3@4", "4@6", "5@8", "6@4", "7@0" };
         Func<IEnumerable<string>> layout = () => SongNotes().Select(n => Key(n) + "@" + n.transform.localPosition.y);
-        Player.Frame("click Task");
+        Player.Frame("click Config click Task");
         Assert.Equal(chart, layout());
         Assert.Equal("Task", Text("TaskTitle"));
         Assert.Equal("1", Text("TaskCount"));
@@ -190,7 +196,7 @@ public class PlayerTests
     [Fact]
     public void RightKeyClearsTheLowestNoteAndAnyOtherTurnsRed()
     {
-        Player.Frame("click Task");
+        Player.Frame("click Config click Task");
         Player.Frame(Keys[1]);
         Assert.Empty(Notes("SongLanes", "Lane1"));
         Assert.Equal(new Vector3(-3, -4), GameObject.Find("NoteEffect(Clone)").transform.position);

@@ -146,5 +146,6 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1;
+        public bool blocksRaycasts = true;
     }
 }

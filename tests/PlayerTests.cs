@@ -105,6 +105,7 @@ public class PlayerTests
         Player.Frame("Joystick1Button13");
         Assert.Equal(2, Notes("InputLanes", "Lane7").Count);
         Player.Frame("click Task CustomHol=-1");
+        Assert.Equal(3, Notes("InputLanes", "Lane7").Count);
         Assert.Empty(Notes("SongLanes", "Lane7"));
     }
 
@@ -136,8 +137,6 @@ public class PlayerTests
         Player.Frame("click Config click Normal");
         Player.Frame("CustomVer=1");
         Assert.Equal(2, Notes("InputLanes", "LaneS").Count);
-        Player.Frame("CustomHol=-1");
-        Assert.Single(Notes("InputLanes", "Lane7"));
     }
 
     [Fact]

@@ -27,7 +27,7 @@ public class ConfigScript : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         // transparent one begins shown.
         OnClick();
 
-        Button btn = GetComponent<Button>(); ;
+        Button btn = GetComponent<Button>();
         btn.onClick.AddListener(() => { OnClick(); });
     }
 

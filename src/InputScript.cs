@@ -68,7 +68,7 @@ public class InputScript : LaneScript
                 GameObject note = AddKey(i);
                 removeList.Add(i.ToString());
 
-                var song = GameObject.Find("SongObject").gameObject.GetComponent<SongScript>();
+                var song = GameObject.Find("SongObject").GetComponent<SongScript>();
                 song.CheckAnswer(i, note);
             }
         }

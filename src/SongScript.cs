@@ -144,7 +144,7 @@ public class SongScript : LaneScript
         // range.
         int keyOffset = MAX_KEY - notesOffset;
         // Builds 24 rows, each baseTick/16 = 0.5 apart, all inside measure 0.
-        for (int y = 24, i = 0; i < y; i++)
+        for (int i = 0; i < 24; i++)
         {
             int measuer = 0;
             float step = baseTick / 16;
@@ -223,7 +223,7 @@ public class SongScript : LaneScript
         NextTask();
         taskMessage.transform.Find("TaskCount").GetComponent<Text>().text = currentTaskNum.ToString();
 
-        for (int y = 24, i = 0; i < y; i++)
+        for (int i = 0; i < 24; i++)
         {
             int measuer = 0;
             float step = baseTick / 16;

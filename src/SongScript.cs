@@ -124,7 +124,7 @@ public class SongScript : LaneScript
         {
             // Next's upper bound is exclusive: with offset 2 the start key is 1 to 4, keeping the
             // second note at most key 6.
-            keynum = random.Next(1, 7 - notesOffset);
+            keynum = random.Next(1, MAX_KEY - notesOffset);
             SetEndlessStaircase();
             taskMessage.transform.Find("TaskTitle").GetComponent<Text>().text = "Staircase";
         }
@@ -237,7 +237,7 @@ public class SongScript : LaneScript
             {
                 offset = 1;
             }
-            else if(keynum >= 7 - notesOffset)
+            else if(keynum >= MAX_KEY - notesOffset)
             {
                 offset = -1;
             }
@@ -257,7 +257,7 @@ public class SongScript : LaneScript
             {
                 returnCount++;
             }
-            if (returnCount > 3 && keynum > 1 && keynum < 7 - notesOffset)
+            if (returnCount > 3 && keynum > 1 && keynum < MAX_KEY - notesOffset)
             {
                 offset = -offset;
                 returnCount = 0;

@@ -142,13 +142,13 @@ public class SongScript : LaneScript
 
         // Highest key the lower note may reach while its partner, notesOffset higher, stays in
         // range.
-        int keyOffset = MAX_KEY - notesOffset;
+        int highestKey = MAX_KEY - notesOffset;
         // Builds 24 rows, each baseTick/16 = 0.5 apart, all inside measure 0.
         for (int i = 0; i < 24; i++)
         {
-            int measuer = 0;
+            int measure = 0;
             float step = baseTick / 16;
-            float time = measuer * baseTick + step * i;
+            float time = measure * baseTick + step * i;
 
             AddAnswer(keynum, time);
             if (notesOffset > 0)
@@ -161,7 +161,7 @@ public class SongScript : LaneScript
             {
                 offset = 1;
             }
-            else if (keynum >= keyOffset)
+            else if (keynum >= highestKey)
             {
                 offset = -1;
             }
@@ -184,7 +184,7 @@ public class SongScript : LaneScript
                 returnCount++;
             }
             // Reversal is skipped at an edge so a forced move toward the middle is kept.
-            if (returnCount > 3 && keynum > 1 && keynum < keyOffset)
+            if (returnCount > 3 && keynum > 1 && keynum < highestKey)
             {
                 offset = -offset;
                 returnCount = 0;
@@ -206,8 +206,8 @@ public class SongScript : LaneScript
         {
             tmpAnswer[y] = new List<ArrayList>();
         }
-        List<ArrayList> currentAnswer = (List<ArrayList>)tmpAnswer[y];
-        ArrayList answer = new ArrayList()
+        List<ArrayList> row = (List<ArrayList>)tmpAnswer[y];
+        ArrayList entry = new ArrayList()
         {
             keynum,note
         };
@@ -215,7 +215,7 @@ public class SongScript : LaneScript
         oldNotes.Add(note);
 
         // answerの値をセットする
-        currentAnswer.Add(answer);
+        row.Add(entry);
     }
 
     void SetEndlessMultipleStaircase()
@@ -225,9 +225,9 @@ public class SongScript : LaneScript
 
         for (int i = 0; i < 24; i++)
         {
-            int measuer = 0;
+            int measure = 0;
             float step = baseTick / 16;
-            float time = measuer * baseTick + step * i;
+            float time = measure * baseTick + step * i;
 
             AddAnswer(keynum, time);
             AddAnswer(keynum + notesOffset, time);
@@ -347,10 +347,10 @@ public class SongScript : LaneScript
             return;
         }
 
-        List<ArrayList> answer = currentAnswer[0];
+        List<ArrayList> row = currentAnswer[0];
 
         GameObject ansNote = null;
-        foreach (ArrayList ans in answer)
+        foreach (ArrayList ans in row)
         {
             if ((int)ans[0] == keyNum)
             {
@@ -360,7 +360,7 @@ public class SongScript : LaneScript
                 Instantiate(noteEffect, ansNote.transform.position, new Quaternion());
 
                 // Safe to remove here only because the loop breaks right after.
-                answer.Remove(ans);
+                row.Remove(ans);
                 break;
             }
         }
@@ -370,11 +370,11 @@ public class SongScript : LaneScript
             note.GetComponent<SpriteRenderer>().color = Color.red;
         }
 
-        if (answer.Count <= 0)
+        if (row.Count <= 0)
         {
             // A cleared row is dropped, and in endless modes each cleared row adds one to the
             // count.
-            currentAnswer.Remove(answer);
+            currentAnswer.Remove(row);
 
             if (currentMode == "EndlessStaircase" || currentMode == "EndlessMultipleStaircase")
             {
@@ -416,28 +416,28 @@ public class SongScript : LaneScript
         {
             int measure = int.Parse(m.Groups[1].ToString());
 
-            int cnum = int.Parse(m.Groups[2].ToString());
-            char[] bpms = m.Groups[3].ToString().ToCharArray();
+            int channel = int.Parse(m.Groups[2].ToString());
+            char[] noteCodes = m.Groups[3].ToString().ToCharArray();
             // Each pair gets an equal share of the measure: four pairs give 8/4 = 2 per slot. An
             // empty or one-character body divides by zero.
-            float measuerLen = baseTick / (bpms.Length/2);
+            float slotLength = baseTick / (noteCodes.Length/2);
 
-            for (int i = 0; i < bpms.Length / 2; i++)
+            for (int i = 0; i < noteCodes.Length / 2; i++)
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                sb.Append(bpms[i * 2]);
-                sb.Append(bpms[i * 2 + 1]);
+                sb.Append(noteCodes[i * 2]);
+                sb.Append(noteCodes[i * 2 + 1]);
 
-                int bpm = sb.ToString().ToUpper().Aggregate(0, (n, c) => n * 36 + "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(c));
-                if (bpm > 0)
+                int noteCode = sb.ToString().ToUpper().Aggregate(0, (n, c) => n * 36 + "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(c));
+                if (noteCode > 0)
                 {
                     // The last digit of the channel is the lane; digits 8 and 9 become 6 and 7.
-                    int keynum = cnum % 10;
+                    int keynum = channel % 10;
                     if (keynum >= 8)
                     {
                         keynum = keynum - 2;
                     }
-                    float y = measure * baseTick + measuerLen * i;
+                    float y = measure * baseTick + slotLength * i;
 
                     GameObject note = AddKey(keynum);
                     note.transform.localPosition = new Vector3(0,y);
@@ -447,8 +447,8 @@ public class SongScript : LaneScript
                     {
                         tmpAnswer[y] = new List<ArrayList>();
                     }
-                    List<ArrayList> currentAnswer = (List<ArrayList>)tmpAnswer[y];
-                    ArrayList answer = new ArrayList()
+                    List<ArrayList> row = (List<ArrayList>)tmpAnswer[y];
+                    ArrayList entry = new ArrayList()
                     {
                         keynum,note
                     };
@@ -456,7 +456,7 @@ public class SongScript : LaneScript
                     oldNotes.Add(note);
 
                     // answerの値をセットする
-                    currentAnswer.Add(answer);
+                    row.Add(entry);
                 }
             }
 

@@ -15,12 +15,12 @@ public class InputScript : LaneScript
     /// <summary>
     /// Premium layout: button for key 7 differs from the other table, which maps it to button 13.
     /// </summary>
-    Hashtable hp = new Hashtable(){
+    Hashtable premiumKeys = new Hashtable(){
         {"1",KeyCode.Joystick1Button2},{"2",KeyCode.Joystick1Button6},{"3",KeyCode.Joystick1Button1},
         {"4",KeyCode.Joystick1Button7},{"5",KeyCode.Joystick1Button0},{"6",KeyCode.Joystick1Button4},
         {"7",KeyCode.Joystick1Button9},{"start",KeyCode.Joystick1Button10},{"select",KeyCode.Joystick1Button11}
     };
-    Hashtable hn = new Hashtable(){
+    Hashtable normalKeys = new Hashtable(){
         {"1",KeyCode.Joystick1Button2},{"2",KeyCode.Joystick1Button6},{"3",KeyCode.Joystick1Button1},
         {"4",KeyCode.Joystick1Button7},{"5",KeyCode.Joystick1Button0},{"6",KeyCode.Joystick1Button4},
         {"7",KeyCode.Joystick1Button13},{"start",KeyCode.Joystick1Button10},{"select",KeyCode.Joystick1Button11}
@@ -30,7 +30,7 @@ public class InputScript : LaneScript
     /// Active key table, picked by SetInputType; must be set before Update reads it, which Start
     /// ensures.
     /// </summary>
-    Hashtable h;
+    Hashtable keys;
 
     ArrayList axis = new ArrayList();
     ArrayList axisR = new ArrayList();
@@ -60,7 +60,7 @@ public class InputScript : LaneScript
         for (int i = 1; i <= 7; i++)
         {
             // Keys are strings "1" to "7", so the int is turned into text to match the table.
-            KeyCode keyCode = (KeyCode)h[i.ToString()];
+            KeyCode keyCode = (KeyCode)keys[i.ToString()];
             if (Input.GetKeyDown(keyCode))
             {
                 // Every press spawns a lane note, whether or not it matches the expected one;
@@ -74,7 +74,7 @@ public class InputScript : LaneScript
         }
         foreach (string key in new ArrayList(){ "start", "select"})
         {
-            KeyCode keyCode = (KeyCode)h[key];
+            KeyCode keyCode = (KeyCode)keys[key];
             if (Input.GetKeyDown(keyCode))
             {
                 removeList.Add(key);
@@ -129,11 +129,11 @@ public class InputScript : LaneScript
         inputType = currentToggle.name;
         if (inputType == "Premium")
         {
-            h = hp;
+            keys = premiumKeys;
         }
         else
         {
-            h = hn;
+            keys = normalKeys;
         }
     }
 }
